@@ -1,5 +1,4 @@
 using Resto.Front.Api.Data.Orders;
-using Resto.Front.Api.Data.Payments;
 using System.Linq;
 
 namespace Plugin.AutoClosing.App.Extensions

@@ -9,7 +9,6 @@ using Resto.Front.Api;
 using Resto.Front.Api.Data.Brd;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Organization;
-using Resto.Front.Api.UI;
 using Serilog;
 
 namespace Plugin.AutoClosing.App.Handlers
@@ -57,7 +56,7 @@ namespace Plugin.AutoClosing.App.Handlers
                 // mark them again.
                 PluginContext.Operations.GetDeliveryOrders(false)
                     // Выбираем не закрытые заказы
-                    .Where(item => item.Status != OrderStatus.CLOSED) 
+                    .Where(item => item.Status != OrderStatus.PrintedCheque) 
                     // Выбираем оплаченные заказы
                     .Where(item => item.IsPaid())
                     // Выбираем те, что еще не были отмечены как автоматически закрывающиеся
@@ -101,7 +100,7 @@ namespace Plugin.AutoClosing.App.Handlers
                 return;
 
             // Заказ в пути
-            if (deliveryOrder.DeliveryStatus == DeliveryStatus.STARTED)
+            if (deliveryOrder.DeliveryStatus == DeliveryStatus.OnWay)
             {
                 if (pluginConfig.DeliverySessionCloseRule.IsClosingOnWayStatus == false)
                     return;
@@ -110,7 +109,7 @@ namespace Plugin.AutoClosing.App.Handlers
                 deliveryOrder.MarkAsAutoClosing(PluginContext.Operations);
             }
             // Заказ доставлен
-            else if (deliveryOrder.DeliveryStatus == DeliveryStatus.DELIVERED)
+            else if (deliveryOrder.DeliveryStatus == DeliveryStatus.Delivered)
             {
                 if (pluginConfig.DeliverySessionCloseRule.IsClosingDeliveredStatus == false)
                     return;
@@ -132,11 +131,11 @@ namespace Plugin.AutoClosing.App.Handlers
 
             // Заказ готовится
             var isCooking = !deliveryOrder.Items.Any(productitem =>
-                productitem.Status != OrderItemStatus.COOKING);
+                productitem.Status != OrderItemStatus.Printed);
 
             // Заказ приготовлен
             var isCooked = !deliveryOrder.Items.Any(productitem =>
-                productitem.Status != OrderItemStatus.COOKED);
+                productitem.Status != OrderItemStatus.Cooked);
 
             // Each flag means that every item has that status. An order with no items counts as
             // both, and the cooking branch then decides alone, even when its flag is off.

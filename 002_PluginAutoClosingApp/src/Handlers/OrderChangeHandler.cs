@@ -96,7 +96,7 @@ namespace Plugin.AutoClosing.App.Handlers
             {
                 if (!pluginConfig.DeliveryStatusCloseRule.IsClosingDeliveredStatus) return;
 
-                Serilog.Log.Information("Заказ {Number} помечен как закрытый так как заказ в готовке.", deliveryOrder.Number);
+                Serilog.Log.Information("Заказ {Number} помечен как закрытый так как заказ доставлен.", deliveryOrder.Number);
 
                 deliveryOrder.MarkAsAutoClosing(PluginContext.Operations);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Awesome.Worker.Base;
-using Awesome.Worker.Base.IntervalTypes;
 using Plugin.AutoClosing.App.Extensions;
 using Plugin.AutoClosing.App.Extensions.Order;
 using Resto.Front.Api;
@@ -35,7 +34,7 @@ namespace Plugin.AutoClosing.App.Workers
             // no rule selected. ToList takes a snapshot before any order is changed.
             PluginContext.Operations.GetDeliveryOrders(false)
                 // Выбираем не закрытые заказы
-                .Where(item => item.Status != OrderStatus.CLOSED)
+                .Where(item => item.Status != OrderStatus.PrintedCheque)
                 // Выбираем оплаченные заказы
                 .Where(item => item.IsPaid())
                 // Выбираем те, что были автоматически открыты
