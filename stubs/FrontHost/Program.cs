@@ -36,7 +36,7 @@ namespace FrontHost
         }
 
         /// <summary>Carries out one command; what it prints, or what is wrong with it.</summary>
-        public static string Execute(Operations operations, string line)
+        private static string Execute(Operations operations, string line)
         {
             var words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             switch (words.FirstOrDefault())
