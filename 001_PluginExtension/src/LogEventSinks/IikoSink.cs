@@ -35,11 +35,11 @@ namespace Plugin.Extension.LogEventSinks
             var message = logEvent.RenderMessage(_formatProvider);
 
             // обработать ошибку
-            if (logEvent.Level == LogEventLevel.Error && logEvent.Exception != null)
+            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != null)
                 PluginContext.Log.Error(message, logEvent.Exception);
-            else if (logEvent.Level == LogEventLevel.Error)
+            else if (logEvent.Level >= LogEventLevel.Error)
                 PluginContext.Log.Error(message);
-            else if (logEvent.Level == LogEventLevel.Information)
+            else if (logEvent.Level <= LogEventLevel.Information)
                 PluginContext.Log.Info(message);
             else
                 PluginContext.Log.Warn(message);

@@ -45,8 +45,8 @@ namespace Plugin.AutoClosing.App.Handlers
 
         private void CafeSessionHandle()
         {
-            // The catch wraps the whole pass, so one failing order stops the remaining ones. The
-            // exception is only logged, not rethrown.
+            // Each order has its own catch, so one failing order does not stop the remaining ones.
+            // Exceptions are only logged, not rethrown.
             try
             {
                 // The config is read once, so every order in this pass is judged by the same
@@ -63,7 +63,17 @@ namespace Plugin.AutoClosing.App.Handlers
                     .Where(item => !item.CheckAutoClosing())
                     .ToList()
                     // Делаем действия с каждым заказом
-                    .ForEach(item => DeliveryOrderHandle(pluginConfig, item));
+                    .ForEach(item =>
+                    {
+                        try
+                        {
+                            DeliveryOrderHandle(pluginConfig, item);
+                        }
+                        catch (Exception exception)
+                        {
+                            Log.Error(exception, exception.Message);
+                        }
+                    });
             }
             catch (Exception exception)
             {

@@ -52,7 +52,14 @@ namespace Plugin.AutoClosing.App.Handlers
                         .ForEach(item =>
                         {
                             Serilog.Log.Information("Найден подходящий заказ {Number} для закрытия по времени {Time}.", item.Number, pluginConfig.DeliveryTimeCloseRule.Time);
-                            CourierDeliveryOrderHandle(pluginConfig, item);
+                            try
+                            {
+                                CourierDeliveryOrderHandle(pluginConfig, item);
+                            }
+                            catch (Exception ex)
+                            {
+                                Serilog.Log.Error(ex, ex.Message);
+                            }
                         });
                 }
             }
@@ -73,7 +80,14 @@ namespace Plugin.AutoClosing.App.Handlers
                         .ForEach(item =>
                         {
                             Serilog.Log.Information("Найден подходящий заказ {Number} для закрытия по времени {Time}.", item.Number, pluginConfig.SelfDeliveryTimeCloseRule.Time);
-                            SelfDeliveryOrderHandle(pluginConfig, item);
+                            try
+                            {
+                                SelfDeliveryOrderHandle(pluginConfig, item);
+                            }
+                            catch (Exception ex)
+                            {
+                                Serilog.Log.Error(ex, ex.Message);
+                            }
                         });
                 }
             }

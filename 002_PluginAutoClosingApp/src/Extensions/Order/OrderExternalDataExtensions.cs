@@ -103,8 +103,9 @@ namespace Plugin.AutoClosing.App.Extensions.Order
             session.AddOrderExternalData(key, serializedData, autoCommit: true, order);
 
             // A ConstraintViolationException is handled inside this call and never reaches the
-            // retry policy.
-            session.SubmitChanges(operationService);
+            // retry policy. The call then returns null: nothing was stored, so no success is logged.
+            if (session.SubmitChanges(operationService) == null)
+                return null;
 
             Serilog.Log.Information("Set external data to order {OrderNum}:{OrderId} key:{Key} data:{@Data}",
                     order.Number, order.Id, key, externalData);
