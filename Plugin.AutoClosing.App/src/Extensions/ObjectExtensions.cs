@@ -31,10 +31,10 @@ namespace Plugin.AutoClosing.App.Extensions
         /// </summary>
         public static string ToXml<T>(this T source) where T : class
         {
-            var sr = new XmlSerializer(typeof(T));
+            var serializer = new XmlSerializer(typeof(T));
             using (var writer = new StringWriter())
             {
-                sr.Serialize(writer, source);
+                serializer.Serialize(writer, source);
                 return writer.ToString();
             }
         }

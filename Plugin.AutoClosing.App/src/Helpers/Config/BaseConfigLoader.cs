@@ -1,5 +1,5 @@
 using System.Reflection;
-using IIO = System.IO;
+using System.IO;
 using Plugin.AutoClosing.App.Extensions;
 
 namespace Plugin.AutoClosing.App.Helpers.Config
@@ -57,14 +57,14 @@ namespace Plugin.AutoClosing.App.Helpers.Config
 
             // The default file is looked up next to the plugin assembly, not in the configs
             // directory.
-            return IIO.Path.Combine(IIO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), BaseConfigFileName);
+            return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), BaseConfigFileName);
         }
 
         /// <summary>
         /// Метод возвращает путь к файлу конфигурации в папке конфигурации.
         /// </summary>
         protected virtual string GetConfigFilePath()
-            => IIO.Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
+            => Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
 
         #endregion
 
@@ -81,18 +81,18 @@ namespace Plugin.AutoClosing.App.Helpers.Config
             var config = GetDefaultConfig();
 
             var path = GetConfigFilePath();
-            if (path != null && IIO.File.Exists(path))
+            if (path != null && File.Exists(path))
             {
-                var text = IIO.File.ReadAllText(path);
+                var text = File.ReadAllText(path);
                 // The file is returned as read, with no merge with the defaults. Rule elements
                 // missing from it come back null.
                 return GetConfigAsObject(text);
             }
 
             path = GetBaseConfigFilePath();
-            if (path != null && IIO.File.Exists(path))
+            if (path != null && File.Exists(path))
             {
-                var text = IIO.File.ReadAllText(path);
+                var text = File.ReadAllText(path);
                 config = GetConfigAsObject(text);
                 // Copies the bundled default into the configs directory, so the next load reads it
                 // from there.
@@ -112,7 +112,7 @@ namespace Plugin.AutoClosing.App.Helpers.Config
             var data = config.ToXml();
 
             // Replaces the whole file. The configs directory must already exist.
-            IIO.File.WriteAllText(GetConfigFilePath(), data);
+            File.WriteAllText(GetConfigFilePath(), data);
         }
 
         #endregion
